@@ -33,7 +33,7 @@ namespace Foundry.IntegrationGateway.Components.DiskReader
                 // Each file is removed or renamed only after WriteTo returns, so a failed send
                 // leaves it in place to be read again on a later cycle.
                 if (App<Settings>.Instance.IsDeleteReadFiles) File.Delete(file);
-                else File.Move(file, file + ".old");
+                else File.Move(file, file + ".old", true);
             }
         }
 

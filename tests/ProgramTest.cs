@@ -11,9 +11,10 @@ public class ProgramTest
         var path = Directory.CreateTempSubdirectory().FullName;
         File.WriteAllText(path + "/a.TXT", "a");
         File.WriteAllText(path + "/b.csv", "b");
+        File.WriteAllText(path + "/a.TXT.old", "");
         App<Settings>.Instance.Path = path;
         App<Settings>.Instance.LifeSpan = TimeSpan.Zero;
-        using var channel = new ConnectionFactory { HostName = "localhost" }.CreateConnection().CreateModel();
+        using var channel = new ConnectionFactory().CreateConnection().CreateModel();
         var queue = channel.QueueDeclare().QueueName;
         channel.QueueBind(queue, "amq.fanout", "");
         Starter.Start<Program>([]);
