@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text.Json;
-using System.Threading;
 using RabbitMQ.Client;
 
 namespace Foundry.IntegrationGateway.Common.ClientApi;
@@ -25,7 +24,7 @@ public abstract class Starter
             try { starter.Cycle(); }
             catch (Exception e) { ReportConsole(e.Message); }
             if (DateTime.Now >= end) break;
-            Thread.Sleep(starter.CycleInterval);
+            System.Threading.Thread.Sleep(starter.CycleInterval);
         }
         starter.Stop();
     }
