@@ -27,9 +27,9 @@ namespace Foundry.IntegrationGateway.Components.DiskReader
             var files = Directory.GetFiles(App<Settings>.Instance.Path).Where(c => c.ToLower().EndsWith(App<Settings>.Instance.FileExtension.ToLower())).ToList();
             foreach (var file in files)
             {
-                var f = File.ReadAllBytes(file);
-                ReportConsole($"File {Path.GetFileName(file)} read - {f.Length} bytes written to [{_toMq.WriteToExchangeName}]");
-                _toMq.WriteTo(f);
+                var bytes = File.ReadAllBytes(file);
+                ReportConsole($"File {Path.GetFileName(file)} read - {bytes.Length} bytes written to [{_toMq.WriteToExchangeName}]");
+                _toMq.WriteTo(bytes);
                 // Each file is removed or renamed only after WriteTo returns, so a failed send
                 // leaves it in place to be read again on a later cycle.
                 if (App<Settings>.Instance.IsDeleteReadFiles) File.Delete(file);
